@@ -26,9 +26,14 @@ public class RMScriptTests
 		return RandomMap.m_Triggers.Select(t => t.Name).Where(s => s.StartsWith(strPrefix)).ToList();
 	}
 
+	private static Trigger FindTrigger(string strName)
+	{
+		return RandomMap.m_Triggers.Single(t => t.Name == strName);
+	}
+
 	private static List<string> EffectsOf(string strTrigger)
 	{
-		return RandomMap.m_Triggers.Single(t => t.Name == strTrigger).Effects.Select(e => e.ToString()).ToList();
+		return FindTrigger(strTrigger).Effects.Select(e => e.ToString()).ToList();
 	}
 
 	private static void AssertInArea(string strLoc, string strAreaName, float fEdge)
@@ -46,7 +51,7 @@ public class RMScriptTests
 		string[] strAreaNames = { "Quest_Area_A", "Quest_Area_B", "Quest_Area_C", "Quest_Area_D", "Quest_Area_E", "Player2" };
 		for (int index = 0; index < strAreaNames.Length; index++)
 		{
-			TriggerCommand deploy = RandomMap.m_Triggers.Single(t => t.Name == "SpawnFromTree" + index).Effects.Single();
+			TriggerCommand deploy = FindTrigger("SpawnFromTree" + index).Effects.Single();
 			Assert.Equal(new object[] { 5, "No_Inf_Spearman", 2 }, new[] { deploy.Params["PlayerID"], deploy.Params["Proto"], deploy.Params["Count"] });
 			AssertInArea((string)deploy.Params["Location"], strAreaNames[index], 0f);
 		}
@@ -63,7 +68,7 @@ public class RMScriptTests
 	public void StoneCompletesMineStoneForTheQuest()
 	{
 		Run("PuzzleCategory=2");
-		Trigger trigger = RandomMap.m_Triggers.Single(t => t.Name == "StoneObjective");
+		Trigger trigger = FindTrigger("StoneObjective");
 		Assert.Equal("QuestVarCheck(QuestVar=StoneComplete, Op===, Value=1)", trigger.Conditions.Single().ToString());
 		Assert.Equal("QuestObjectiveComplete(QuestID=7, Objective=MineStone)", trigger.Effects.Single().ToString());
 		Assert.Empty(TriggerNames("SpawnFromTree"));
@@ -103,7 +108,7 @@ public class RMScriptTests
 	public void DifficultySetsQuestVarsAiAndGuardians(string strFlags, int nDifficulty, string strQuestVars)
 	{
 		Run(strFlags.Split(' ', StringSplitOptions.RemoveEmptyEntries));
-		Assert.Equal(strQuestVars, string.Join(",", RandomMap.m_Triggers.Single(t => t.Name == "GameDifficultySEL").Effects.Select(e => e.Params["QuestVar"])));
+		Assert.Equal(strQuestVars, string.Join(",", FindTrigger("GameDifficultySEL").Effects.Select(e => e.Params["QuestVar"])));
 		Assert.Contains("SetAIDifficulty(PlayerID=3, Difficulty=" + nDifficulty + ")", EffectsOf("SetupAiEnemy3"));
 		Assert.Equal(nDifficulty == 3 ? 1 : 0, TriggerNames("ModifyGuardians").Count);
 	}
@@ -168,7 +173,7 @@ public class RMScriptTests
 		RMScript script = Run();
 		script.UtilsAH_SetMaxDeployedTroopCount(20);
 		script.UtilsAH_SetMaxDeployedTroopCount(30);
-		Trigger trigger = RandomMap.m_Triggers.Single(t => t.Name == "ATTACK_TROOPS_TOTAL");
+		Trigger trigger = FindTrigger("ATTACK_TROOPS_TOTAL");
 		Assert.Equal("QuestVarCheck(QuestVar=ATTACK_TROOPS_TOTAL, Op=>=, Value=20)", trigger.Conditions.Single().ToString());
 		Assert.Equal("QuestVarSet(QuestVar=ATTACK_COMPLETE, Value=1)", trigger.Effects.Single().ToString());
 	}
