@@ -651,8 +651,8 @@ public partial class RMScript : RandomMap
 						CreateTrigger("SpawnFromTreeCoop" + index, true, true, false, (int)TriggerMode.Detailed, false, false);
 						TriggerCondition_UnitsInAreaOfPosition(triggerLoc, _coopPlayerId, "Unit", 25f, ">=", 1);
 						TriggerCondition_Timer(10f);
-						int coopNVP6_BarbarianArmy = RandomMap.CreateArmy(5, "EnemySpawnCoop" + index);
-						TriggerEffect_ArmyDeploy(5, coopNVP6_BarbarianArmy, "No_Inf_Spearman", triggerLoc, 2, "false");
+						int nCoopEnemySpawn = RandomMap.CreateArmy(5, "EnemySpawnCoop" + index);
+						TriggerEffect_ArmyDeploy(5, nCoopEnemySpawn, "No_Inf_Spearman", triggerLoc, 2, "false");
 					}
 				}
 				break;
