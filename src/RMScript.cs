@@ -241,9 +241,9 @@ public partial class RMScript : RandomMap
 	{
 		string retVal = "0,0,0";
 		
-		Area area1 = RandomMap.FindArea(strAreaName);
+		Area area = RandomMap.FindArea(strAreaName);
 
-		if (area1 != null) 
+		if (area != null) 
 		{
 			// Each call places a new marker, and m_CurrentObjectIndex keeps the ObjectDef and
 			// constraint names unique. The index advances only when the area exists.
@@ -253,11 +253,11 @@ public partial class RMScript : RandomMap
 			// A positive nMinEdgeConstraint keeps the marker at least that far from the area's
 			// edge. Zero or a negative value places it anywhere in the area.
 			if (nMinEdgeConstraint > 0) {
-				Constraint edgeConstraint = new EdgeDistanceConstraint("tempConstraint_" + m_CurrentObjectIndex, area1, nMinEdgeConstraint);
+				Constraint edgeConstraint = new EdgeDistanceConstraint("tempConstraint_" + m_CurrentObjectIndex, area, nMinEdgeConstraint);
 				unit.AddConstraint(edgeConstraint);
 			}
 			
-			unit.PlaceInArea(0, area1, 1);
+			unit.PlaceInArea(0, area, 1);
 			int unitID = unit.GetUnitPlacedOfPlayer(0);
 			float UnitX = 0f;
 			float UnitY = 0f;
@@ -276,13 +276,13 @@ public partial class RMScript : RandomMap
 	/// </summary>
 	private Vector<float> UtilsAH_GetAreaLocationVector(string strAreaName)
 	{
-		Area area1 = RandomMap.FindArea(strAreaName);
-		if (area1 != null) 
+		Area area = RandomMap.FindArea(strAreaName);
+		if (area != null) 
 		{
 			ObjectDef unit = new ObjectDef("MARKER_" + m_CurrentObjectIndex);
 			unit.AddItem("Qst_SpawnPoint2", 1, 0.0f);
 			
-			unit.PlaceInArea(0, area1, 1);
+			unit.PlaceInArea(0, area, 1);
 			m_CurrentObjectIndex++;
 			
 			int unitID = unit.GetUnitPlacedOfPlayer(0);
@@ -306,15 +306,15 @@ public partial class RMScript : RandomMap
     {
 		if (!string.IsNullOrEmpty(strCampGrouping)) 
 		{
-			Grouping group1 = new Grouping(strPrefix + nCampIndex + "_GROUPING_", strCampGrouping);
-			group1.SetGroupingPlaceOffMapOK(true);
-			group1.SetMinDistance(0);
-			group1.SetMaxDistance(0);
+			Grouping group = new Grouping(strPrefix + nCampIndex + "_GROUPING_", strCampGrouping);
+			group.SetGroupingPlaceOffMapOK(true);
+			group.SetMinDistance(0);
+			group.SetMaxDistance(0);
 			if (bRotate) { 
-				group1.SetRotationType(GroupingRotationType.RotateToAntiVector); 
-				group1.SetRotateUnitOrientations(true);
+				group.SetRotationType(GroupingRotationType.RotateToAntiVector); 
+				group.SetRotateUnitOrientations(true);
 			}
-			group1.PlaceAtLoc(playerID, XMetersToFraction(LocX), ZMetersToFraction(LocZ),1);
+			group.PlaceAtLoc(playerID, XMetersToFraction(LocX), ZMetersToFraction(LocZ),1);
 		}
     }
 
