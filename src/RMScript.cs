@@ -5,7 +5,7 @@ public partial class RMScript : RandomMap
 {	
 	/// <summary>
 	/// Chains one trigger per target location: the deploy trigger fires the first move, and each
-	/// move trigger's FireEvent is repointed at the next. With bPatrol the last links back to the
+	/// move trigger's ArmyMove fires the next through its EventID. With bPatrol the last links back to the
 	/// first; otherwise a timed check sends the army home and restarts at the first move. Returns
 	/// the last trigger in the chain, or the check trigger when bDropOff is set.
 	/// </summary>
@@ -31,7 +31,7 @@ public partial class RMScript : RandomMap
 			
 			// Only the first move is hooked to the deploy trigger with a new FireEvent effect.
 			// Later moves overwrite the EventID on the previous trigger, which relies on that
-			// trigger's last effect being a FireEvent.
+			// trigger's last effect being its ArmyMove.
 			if (index == 0) {
 				SwitchToTrigger(triggerToDeployTroops);
 				TriggerEffect_FireEvent(subTrigger);
