@@ -220,18 +220,18 @@ public abstract class RandomMap
 		foreach (string strLine in File.ReadAllLines(strFile))
 		{
 			string[] strParts = strLine.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			float[] nValues = strParts.Skip(1).Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f).ToArray();
+			float[] fValues = strParts.Skip(1).Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f).ToArray();
 			switch (strParts.FirstOrDefault())
 			{
 				case null: break;
-				case "size": m_MapSize = nValues[0]; break;
-				case "player": m_Players.Add(((int)nValues[0], (int)nValues[1], strParts[3] == "human")); break;
-				case "area": m_Areas[strParts[1]] = new Area { Name = strParts[1], X = nValues[1], Z = nValues[2], Radius = nValues[3] }; break;
+				case "size": m_MapSize = fValues[0]; break;
+				case "player": m_Players.Add(((int)fValues[0], (int)fValues[1], strParts[3] == "human")); break;
+				case "area": m_Areas[strParts[1]] = new Area { Name = strParts[1], X = fValues[1], Z = fValues[2], Radius = fValues[3] }; break;
 				case "unit":
 					string strReplacement;
-					PlaceUnit(m_Replacements.TryGetValue(strParts[1], out strReplacement) ? strReplacement : strParts[1], (int)nValues[1], nValues[2], nValues[3]);
+					PlaceUnit(m_Replacements.TryGetValue(strParts[1], out strReplacement) ? strReplacement : strParts[1], (int)fValues[1], fValues[2], fValues[3]);
 					break;
-				case "tech": TechTreeId[strParts[1]] = (int)nValues[1]; break;
+				case "tech": TechTreeId[strParts[1]] = (int)fValues[1]; break;
 				default: throw new InvalidDataException("Unknown scenario line: " + strLine);
 			}
 		}
